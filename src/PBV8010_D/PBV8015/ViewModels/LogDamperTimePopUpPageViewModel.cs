@@ -1,0 +1,71 @@
+using System;
+using PBV8015.Models;
+using PBV8015.Services;
+using Prism.Commands;
+using Prism.Navigation;
+using Rg.Plugins.Popup.Extensions;
+using Acr.UserDialogs;
+using Xamarin.Forms;
+using System.Collections.ObjectModel;
+
+namespace PBV8015.ViewModels
+{
+    public class LogDamperTimePopUpPageViewModel : ViewModelBase
+    {
+        #region Public Properties
+        private LogEvent logEvent;
+        public LogEvent LogEvent
+        {
+            get { return logEvent; }
+            set { SetProperty(ref logEvent, value); }
+        }
+
+        private ObservableCollection<DamperTimes> damperTimes;
+
+        public ObservableCollection<DamperTimes> DamperTimes
+        {
+            get { return damperTimes; }
+            set { SetProperty(ref damperTimes, value); }
+        }
+
+        Prism.Commands.DelegateCommand _closeCommad;
+        public Prism.Commands.DelegateCommand CloseCommand =>
+        _closeCommad ?? (_closeCommad = new Prism.Commands.DelegateCommand(ExecuteCommandNameAsync));
+
+        async void ExecuteCommandNameAsync()
+        {
+            await NavigationService.ClearPopupStackAsync();
+        }
+
+
+        #endregion Public Commands
+        #region Constructor
+        public LogDamperTimePopUpPageViewModel(INavigationService navigationService) : base(navigationService)
+        {
+
+        }
+        #endregion
+
+        #region Navigation
+
+        public override void OnNavigatingTo(INavigationParameters parameters)
+        {
+            if (parameters.ContainsKey("item"))
+            {
+                LogEvent = parameters["item"] as LogEvent;
+
+                DamperTimes = new ObservableCollection<DamperTimes>();
+                DamperTimes.Add(new DamperTimes { DamperName = "", ActivationTime = "Activate", DeactivationTime = "Deactivate" });
+                foreach (LogEvent le in logEvent.DamperDetails)
+                {
+                    DamperTimes dt = new DamperTimes();
+                    dt.DamperName = le.EventName;
+                    dt.ActivationTime = (((le.Parameter1[0] | (le.Parameter1[1] << 8)) / 10f)).ToString() + " s";
+                    dt.DeactivationTime = (((le.Parameter2[0] | (le.Parameter2[1] << 8)) / 10f)).ToString() + " s";
+                    DamperTimes.Add(dt);
+                }
+            }
+        }
+        #endregion
+    }
+}
