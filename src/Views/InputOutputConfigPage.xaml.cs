@@ -58,7 +58,7 @@ namespace PBV8015.Views
             {
                 if (item != null)
                 {
-                    if(item.Type == ConfigType.ENABLE_3_POWER_CIRCUIT)
+                    if(item.Type == ConfigType.BOOLEAN)
                     {
                         if(e.Value == true)
                         {

@@ -164,7 +164,7 @@ namespace PBV8015.Views
             {
                 switch (item.Type)
                 {
-                    case ConfigType.RESISTANCE:
+                    case ConfigType.BOOLEAN:
                         {
                             if (e.Value)
                             {

@@ -31,7 +31,7 @@ namespace PBV8015.Views
             SettingsListItem item = ((sender as Switch).Parent.Parent as ViewCell).BindingContext as SettingsListItem;
 
             if (BLEService.IsConnected() &&
-                item != null && item.Type == ItemType.SWITCH)
+                item != null && item.Type == ConfigType.BOOLEAN)
             {
                 if (e.Value)
                 {

@@ -94,7 +94,7 @@ namespace PBV8015.Views
             if (BLEService.IsConnected())
             {
 
-                if (item != null && item.Type == ConfigType.BOOLEAN_OPTION)
+                if (item != null && item.Type == ConfigType.BOOLEAN)
                 {
                     if (e.Value)
                     {

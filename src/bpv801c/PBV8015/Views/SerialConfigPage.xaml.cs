@@ -52,7 +52,7 @@ namespace PBV8015.Views
 
             if (BLEService.IsConnected())
             {
-                if (item is object && item.Type == SettingsListItem.SettingsListItemType.SubConfigItem)
+                if (item is object && item.Type == ConfigType.BOOLEAN)
                 {
                     if (e.Value == true)
                     {
