@@ -128,6 +128,13 @@ namespace Xamarin.Forms
             }
         }
 
+        // A single child (a page's or scroll view's content, a cell's view) is adopted by its owner.
+        internal void SetChild<T>(ref T field, T value) where T : Element
+        {
+            field = value;
+            value.Parent = this;
+        }
+
         public T FindByName<T>(string name)
         {
             return NameScope.TryGetValue(name, out var found) ? (T)found : default;
@@ -203,11 +210,7 @@ namespace Xamarin.Forms
         public View Content
         {
             get => content;
-            set
-            {
-                content = value;
-                content.Parent = this;
-            }
+            set => SetChild(ref content, value);
         }
     }
 
@@ -287,11 +290,7 @@ namespace Xamarin.Forms
         public View View
         {
             get => view;
-            set
-            {
-                view = value;
-                view.Parent = this;
-            }
+            set => SetChild(ref view, value);
         }
     }
 

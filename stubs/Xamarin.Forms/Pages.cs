@@ -41,11 +41,7 @@ namespace Xamarin.Forms
         public View Content
         {
             get => content;
-            set
-            {
-                content = value;
-                content.Parent = this;
-            }
+            set => SetChild(ref content, value);
         }
     }
 

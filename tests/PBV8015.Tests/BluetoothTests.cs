@@ -55,7 +55,7 @@ namespace PBV8015.Tests
         }
 
         [Fact]
-        public void DisconnectClearsTheData()
+        public void DisconnectOrALostConnectionClearsTheData()
         {
             Connect();
             Tap(StatusTab, "Disconnect");
@@ -63,6 +63,11 @@ namespace PBV8015.Tests
             Assert.Equal("--/--/---- --:--:--", Texts(StatusTab)[1]);
             Assert.All(BLEService.GetData().Dampers, d => Assert.Equal(0xff, d.State));
             Assert.Equal(0xff, BLEService.GetData().ControlState);
+            Assert.Empty(BLEService.GetData().LogEvents);
+
+            Connect();
+            CrossBluetoothLE.Current.Adapter.DropConnection(Unit);
+            Assert.NotNull(ButtonOn(StatusTab, "Connect"));
             Assert.Empty(BLEService.GetData().LogEvents);
         }
 
@@ -163,7 +168,7 @@ namespace PBV8015.Tests
             Assert.Equal(("Roof", 3), (data.Dampers[7].Name, data.Dampers[7].State));
             Assert.Equal((5, 2), (data.ControlState, data.SmokeSensorState));
             Assert.Equal(new[] { "23.45 volt", "321 mA", "70000 ohm", "12 ohm" }, data.InputOutputStatus.Select(i => i.TextValue));
-            Assert.StartsWith("30/12/2031 23:5", data.SettingsList[9].TextValue);
+            Assert.StartsWith(new DateTime(2031, 12, 30, 23, 58, 0).ToString("dd/MM/yyyy HH:mm"), data.SettingsList[9].TextValue);
             Assert.Equal((Unit.LastTest, Unit.NextTest), (data.LastTest, data.NextTest));
         }
 

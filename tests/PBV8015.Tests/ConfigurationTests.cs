@@ -109,7 +109,7 @@ namespace PBV8015.Tests
             TapRow(ConfigurationTab, 9);
             Answer(new DateTime(2029, 2, 3), new TimeSpan(4, 5, 0));
             Assert.True(Math.Abs((Unit.Clock - new DateTime(2029, 2, 3, 4, 5, 0)).TotalSeconds) < 5);
-            Assert.StartsWith("03/02/2029 04:05", Row(ConfigurationTab, 9)[1]);
+            Assert.StartsWith(new DateTime(2029, 2, 3, 4, 5, 0).ToString("dd/MM/yyyy HH:mm"), Row(ConfigurationTab, 9)[1]);
         }
 
         [Fact]
