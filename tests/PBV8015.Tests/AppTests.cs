@@ -30,6 +30,11 @@ namespace PBV8015.Tests
         protected AppTests()
         {
             BLEService.Disconnect();
+            foreach (var damper in BLEService.GetData().Dampers)
+            {
+                // damper names outlive a disconnect (BleData.Clear keeps them); a new process starts with these
+                damper.Name = "Damper " + (damper.Number + 1);
+            }
             Menu.CurrentPage = Menu.Children[0];
             new PageNavigationService(null).ClearPopupStackAsync();
             while (Navigation.NavigationStack.Count > 1)
