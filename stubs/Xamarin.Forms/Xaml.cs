@@ -49,6 +49,7 @@ namespace Xamarin.Forms.Xaml
         const string FormsNamespace = "http://xamarin.com/schemas/2014/forms";
         const string XNamespace = "http://schemas.microsoft.com/winfx/2009/xaml";
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+        static readonly Dictionary<Type, XElement> pages = new Dictionary<Type, XElement>();
         readonly Element root;
         readonly List<ResourceDictionary> resources = new List<ResourceDictionary>();
 
@@ -57,7 +58,17 @@ namespace Xamarin.Forms.Xaml
             this.root = root;
         }
 
+        // Each page's XAML, read once.
         public static XElement Find(Type type)
+        {
+            if (!pages.TryGetValue(type, out var page))
+            {
+                pages[type] = page = Read(type);
+            }
+            return page;
+        }
+
+        static XElement Read(Type type)
         {
             foreach (var name in type.Assembly.GetManifestResourceNames().Where(n => n.EndsWith(".xaml")))
             {
@@ -157,14 +168,7 @@ namespace Xamarin.Forms.Xaml
                     {
                         resources.Add(dictionary);
                     }
-                    if (property.GetValue(target) is IList list)
-                    {
-                        list.Add(value);
-                    }
-                    else
-                    {
-                        property.SetValue(target, value);
-                    }
+                    Assign(target, property, value);
                 }
             }
         }
@@ -176,7 +180,12 @@ namespace Xamarin.Forms.Xaml
                 dictionary[(string)element.Attribute(XName.Get("Key", XNamespace))] = value;
                 return;
             }
-            var property = target.GetType().GetProperty(target.GetType().GetCustomAttribute<ContentPropertyAttribute>().Name);
+            Assign(target, target.GetType().GetProperty(target.GetType().GetCustomAttribute<ContentPropertyAttribute>().Name), value);
+        }
+
+        // A collection property (children, triggers, setters) takes the value as one more item; any other is set.
+        static void Assign(object target, PropertyInfo property, object value)
+        {
             if (property.GetValue(target) is IList list)
             {
                 list.Add(value);
