@@ -80,6 +80,10 @@ namespace PBV8015.Tests
             Unit.TestStart = DateTime.Today.AddDays(3).AddHours(7);
             Connect();
             TapRow(ConfigurationTab, 2);
+            Pending<DatePromptConfig>().OnAction(new DatePromptResult(true, new DateTime(2031, 1, 2)));
+            Pending<TimePromptConfig>().OnAction(new TimePromptResult(false, new TimeSpan(3, 4, 0)));
+            Assert.Equal(DateTime.Today.AddDays(3).AddHours(7), Unit.TestStart);
+            TapRow(ConfigurationTab, 2);
             var date = Pending<DatePromptConfig>();
             Assert.Equal((DateTime.Today, DateTime.Today.AddDays(3)), (date.MinimumDate.Value, date.SelectedDate.Value));
             date.OnAction(new DatePromptResult(true, new DateTime(2030, 6, 7)));
@@ -106,6 +110,11 @@ namespace PBV8015.Tests
         public void SystemClockSetsTheUnitsClock()
         {
             Connect();
+            var clock = Unit.Clock;
+            TapRow(ConfigurationTab, 9);
+            Pending<DatePromptConfig>().OnAction(new DatePromptResult(true, new DateTime(2031, 1, 2)));
+            Pending<TimePromptConfig>().OnAction(new TimePromptResult(false, new TimeSpan(3, 4, 0)));
+            Assert.True(Math.Abs((Unit.Clock - clock).TotalSeconds) < 5);
             TapRow(ConfigurationTab, 9);
             Answer(new DateTime(2029, 2, 3), new TimeSpan(4, 5, 0));
             Assert.True(Math.Abs((Unit.Clock - new DateTime(2029, 2, 3, 4, 5, 0)).TotalSeconds) < 5);

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
+using PBV8015.Extensions;
 using PBV8015.Models;
 using PBV8015.Services;
 using Plugin.BLE;
@@ -94,6 +97,26 @@ namespace PBV8015.Tests
             Assert.Equal(2, log.Count);
             Assert.Equal(("Damper 4", 100, 200), log[0].DamperDetails.Select(d => (d.EventName, (int)d.Parameter1[0], d.Parameter2[0] | d.Parameter2[1] << 8)).Single());
             Assert.Equal("Damper 8", log[1].DamperDetails.Single().EventName);
+        }
+
+        [Fact]
+        public void AnEntryThatArrivesLateIsSortedIntoSequenceOrder()
+        {
+            var late = Unit.Log[0];
+            Unit.Log.Remove(late);
+            Connect();
+            Unit.Log.Insert(0, late);
+            Unit.AddLog(0x13);
+            Assert.Equal(new[] { 5, 6, 7, 10, 11 }, BLEService.GetData().LogEvents.Select(e => e.SequenceNumber));
+            Assert.StartsWith(Tested.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss") + " | Reset", Rows(LogTab)[0]);
+        }
+
+        [Fact]
+        public void SortingEqualItemsOutOfOrderEnds()
+        {
+            var items = new ObservableCollection<int> { 1, 1, 0 };
+            Assert.True(Task.Run(() => items.Sort()).Wait(TimeSpan.FromSeconds(5)));
+            Assert.Equal(new[] { 0, 1, 1 }, items);
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace PBV8015.Extensions
                 {
                     T t = observable[ptr];
                     observable.RemoveAt(ptr);
-                    observable.Insert(sorted.IndexOf(t), t);
+                    observable.Insert(sorted.LastIndexOf(t), t);
                 }
                 else
                 {

@@ -281,7 +281,7 @@ namespace PBV8015.Models
         {
             LogEvents.Add(logEvent);
 
-            if (logEvent.SequenceNumber != LogEvents.LastOrDefault().SequenceNumber)
+            if (logEvent.SequenceNumber != LogEvents.Max(pl => pl.SequenceNumber))
             {
                 LogEvents.Sort();
             }
@@ -345,8 +345,12 @@ namespace PBV8015.Models
                 int minute = data[5];
                 int second = data[6];
 
-                DateTime time = new DateTime(year, month, day, hour, minute, second);
-                SettingsList[9].TextValue = time.ToString("dd/MM/yyyy HH:mm:ss");
+                try
+                {
+                    DateTime time = new DateTime(year, month, day, hour, minute, second);
+                    SettingsList[9].TextValue = time.ToString("dd/MM/yyyy HH:mm:ss");
+                }
+                catch (Exception) { }
 
                 double V5 = ((double)(data[7] + (data[8] << 8))) / 100.0f;
                 InputOutputStatus[0].TextValue = V5.ToString("0.00") + " volt";

@@ -65,8 +65,11 @@ namespace PBV8015.Views
 
                                             timeConfig.OnAction = timeResult =>
                                             {
-                                                var dateTime = result.SelectedDate.Date + timeResult.SelectedTime;
-                                                ViewModel.SetStartTime.Execute(dateTime.ToString("yyyy/MM/dd HH:mm"));
+                                                if (timeResult.Ok)
+                                                {
+                                                    var dateTime = result.SelectedDate.Date + timeResult.SelectedTime;
+                                                    ViewModel.SetStartTime.Execute(dateTime.ToString("yyyy/MM/dd HH:mm"));
+                                                }
                                             };
                                             UserDialogs.Instance.TimePrompt(timeConfig);
                                         }
@@ -95,8 +98,11 @@ namespace PBV8015.Views
 
                                             timeConfig.OnAction = timeResult =>
                                             {
-                                                var dateTime = result.SelectedDate.Date + timeResult.SelectedTime;
-                                                ViewModel.SetRealtimeClockCommand.Execute(dateTime.ToString("yyyy/MM/dd HH:mm"));
+                                                if (timeResult.Ok)
+                                                {
+                                                    var dateTime = result.SelectedDate.Date + timeResult.SelectedTime;
+                                                    ViewModel.SetRealtimeClockCommand.Execute(dateTime.ToString("yyyy/MM/dd HH:mm"));
+                                                }
                                             };
                                             UserDialogs.Instance.TimePrompt(timeConfig);
                                         }

@@ -50,9 +50,11 @@ namespace PBV8015.Views
                                                 SelectedTime = DateTime.Now.TimeOfDay,
                                                 OnAction = timeResult =>
                                                 {
-                                                    var dateTime = result.SelectedDate.Date + timeResult.SelectedTime;
-                                                    this.ViewModel.SetRealtimeClockCommand.Execute(dateTime.ToString("yyyy/MM/dd HH:mm"));
-
+                                                    if (timeResult.Ok)
+                                                    {
+                                                        var dateTime = result.SelectedDate.Date + timeResult.SelectedTime;
+                                                        this.ViewModel.SetRealtimeClockCommand.Execute(dateTime.ToString("yyyy/MM/dd HH:mm"));
+                                                    }
                                                 }
                                             };
                                             UserDialogs.Instance.TimePrompt(timePromptConfig);

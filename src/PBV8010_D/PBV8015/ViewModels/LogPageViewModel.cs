@@ -57,7 +57,7 @@ namespace PBV8015.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            base.OnNavigatingTo(parameters);
+            base.OnNavigatedTo(parameters);
             popupOpen = false;
         }
         #endregion
