@@ -112,10 +112,11 @@ namespace PBV8015.Tests
         }
 
         [Fact]
-        public void SortingEqualItemsOutOfOrderEnds()
+        public async Task SortingEqualItemsOutOfOrderEnds()
         {
             var items = new ObservableCollection<int> { 1, 1, 0 };
-            Assert.True(Task.Run(() => items.Sort()).Wait(TimeSpan.FromSeconds(5)));
+            var sort = Task.Run(() => items.Sort());
+            Assert.Same(sort, await Task.WhenAny(sort, Task.Delay(TimeSpan.FromSeconds(5))));
             Assert.Equal(new[] { 0, 1, 1 }, items);
         }
 
