@@ -29,10 +29,10 @@ namespace PBV8015.Tests
 
         static Label[] Fields => Shown(Popup).OfType<Label>().Where(l => l.GestureRecognizers.Any()).ToArray();
 
-        static void Answer(DateTime date, TimeSpan time)
+        static void Answer(DateTime date, TimeSpan time, bool timeOk = true)
         {
             Pending<DatePromptConfig>().OnAction(new DatePromptResult(true, date));
-            Pending<TimePromptConfig>().OnAction(new TimePromptResult(true, time));
+            Pending<TimePromptConfig>().OnAction(new TimePromptResult(timeOk, time));
         }
 
         [Fact]
@@ -80,8 +80,7 @@ namespace PBV8015.Tests
             Unit.TestStart = DateTime.Today.AddDays(3).AddHours(7);
             Connect();
             TapRow(ConfigurationTab, 2);
-            Pending<DatePromptConfig>().OnAction(new DatePromptResult(true, new DateTime(2031, 1, 2)));
-            Pending<TimePromptConfig>().OnAction(new TimePromptResult(false, new TimeSpan(3, 4, 0)));
+            Answer(new DateTime(2031, 1, 2), new TimeSpan(3, 4, 0), false);
             Assert.Equal(DateTime.Today.AddDays(3).AddHours(7), Unit.TestStart);
             TapRow(ConfigurationTab, 2);
             var date = Pending<DatePromptConfig>();
@@ -112,8 +111,7 @@ namespace PBV8015.Tests
             Connect();
             var clock = Unit.Clock;
             TapRow(ConfigurationTab, 9);
-            Pending<DatePromptConfig>().OnAction(new DatePromptResult(true, new DateTime(2031, 1, 2)));
-            Pending<TimePromptConfig>().OnAction(new TimePromptResult(false, new TimeSpan(3, 4, 0)));
+            Answer(new DateTime(2031, 1, 2), new TimeSpan(3, 4, 0), false);
             Assert.True(Math.Abs((Unit.Clock - clock).TotalSeconds) < 5);
             TapRow(ConfigurationTab, 9);
             Answer(new DateTime(2029, 2, 3), new TimeSpan(4, 5, 0));
