@@ -352,8 +352,8 @@ namespace PBV8015.Models
                 }
                 catch (Exception) { }
 
-                double V5 = ((double)(data[7] + (data[8] << 8))) / 100.0f;
-                InputOutputStatus[0].TextValue = V5.ToString("0.00") + " volt";
+                double voltage = (data[7] + (data[8] << 8)) / 100.0;
+                InputOutputStatus[0].TextValue = voltage.ToString("0.00") + " volt";
                 int mA = data[9] + (data[10] << 8);
                 InputOutputStatus[1].TextValue = mA+" mA";
                 InputOutputStatus[2].TextValue = (data[11] + (data[12] << 8) + (data[13] << 16) + (data[14] << 24)) + " ohm";
@@ -443,11 +443,11 @@ namespace PBV8015.Models
         {
             try
             {
-                int Major = data[1];
+                int major = data[1];
                 int minor = data[2];
                 int patch  = data[3] + (data[4] << 8);
 
-                var version = Major + "." + string.Format("{0:00}", minor) + "." + string.Format("{0:000}", patch);
+                var version = major + "." + string.Format("{0:00}", minor) + "." + string.Format("{0:000}", patch);
 
                 SystemInfo[0].TextValue = version;
 

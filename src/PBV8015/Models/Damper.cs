@@ -36,9 +36,9 @@ namespace PBV8015.Models
 
         public void UpdateData(byte[] data)
         {
-            int number = data[2];
+            int length = data[2];
 
-            Name = Encoding.UTF8.GetString(data, 3, number);
+            Name = Encoding.UTF8.GetString(data, 3, length);
         }
     }
 }
