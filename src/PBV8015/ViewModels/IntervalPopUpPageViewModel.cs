@@ -87,11 +87,11 @@ namespace PBV8015.ViewModels
                     if (FirstEntry)
                     {
                         FirstEntry = false;
-                        Days = Convert.ToInt32(number);
+                        Days = number;
                     }
                     else
                     {
-                        Days = (Days * 10 + Convert.ToInt32(number));
+                        Days = Days * 10 + number;
                         ActiveLabel = "Hours";
                         FirstEntry = true;
                     }
@@ -100,11 +100,11 @@ namespace PBV8015.ViewModels
                     if (FirstEntry)
                     {
                         FirstEntry = false;
-                        Hours = Convert.ToInt32(number);
+                        Hours = number;
                     }
                     else
                     {
-                        Hours = (Hours * 10 + Convert.ToInt32(number));
+                        Hours = Hours * 10 + number;
                         ActiveLabel = "Minutes";
                         FirstEntry = true;
 
@@ -114,11 +114,11 @@ namespace PBV8015.ViewModels
                     if (FirstEntry)
                     {
                         FirstEntry = false;
-                        Minutes = Convert.ToInt32(number);
+                        Minutes = number;
                     }
                     else
                     {
-                        Minutes = Minutes * 10 + Convert.ToInt32(number);
+                        Minutes = Minutes * 10 + number;
                         ActiveLabel = "Days";
                         FirstEntry = true;
                     }

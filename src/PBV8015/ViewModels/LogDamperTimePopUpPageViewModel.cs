@@ -28,11 +28,11 @@ namespace PBV8015.ViewModels
             set { SetProperty(ref damperTimes, value); }
         }
 
-        Prism.Commands.DelegateCommand _closeCommad;
-        public Prism.Commands.DelegateCommand CloseCommand =>
-        _closeCommad ?? (_closeCommad = new Prism.Commands.DelegateCommand(ExecuteCommandNameAsync));
+        DelegateCommand _closeCommand;
+        public DelegateCommand CloseCommand =>
+        _closeCommand ?? (_closeCommand = new DelegateCommand(ExecuteCloseCommandAsync));
 
-        async void ExecuteCommandNameAsync()
+        async void ExecuteCloseCommandAsync()
         {
             await NavigationService.ClearPopupStackAsync();
         }

@@ -66,9 +66,9 @@ namespace PBV8015.ViewModels
             }
         }
 
-        Prism.Commands.DelegateCommand _connect;
-        public Prism.Commands.DelegateCommand Connect =>
-        _connect ?? (_connect = new Prism.Commands.DelegateCommand(ExecuteConnectAsync));
+        DelegateCommand _connect;
+        public DelegateCommand Connect =>
+        _connect ?? (_connect = new DelegateCommand(ExecuteConnectAsync));
 
         async void ExecuteConnectAsync()
         {
