@@ -23,7 +23,7 @@ namespace PBV8015.Views
 
             list.ItemTapped += (o, e) =>
             {
-                if (e.Item is PBV8015.Models.SettingsListItem)
+                if (e.Item is SettingsListItem)
                 {
                     var item = e.Item as SettingsListItem;
                     if (BLEService.IsConnected())

@@ -14,8 +14,7 @@ namespace PBV8015.Views
                 if (e.Item is Models.LogEvent)
                 {
                     var item = e.Item as Models.LogEvent;
-                    var id = item.EventId;
-                    switch (id)
+                    switch (item.EventId)
                     {
                         case 16:
                                 ViewModel.OpenDamperDetail.Execute(item);   

@@ -25,7 +25,7 @@ namespace PBV8015.Views
                     if (BLEService.IsConnected())
                     {
 
-                        UserDialogs.Instance.Prompt(new Acr.UserDialogs.PromptConfig
+                        UserDialogs.Instance.Prompt(new PromptConfig
                         {
                             OkText = "Ok",
                             CancelText = "Cancel",
